@@ -83,6 +83,10 @@ namespace TELLAVEL.CRM.WorkTimeCalculator
                     }
                 }
             }
+            else
+            {
+                throw new InvalidPluginExecutionException("Calendar has no working time between " + req.Start + " and " + req.End + ".");
+            }
             return req.End;
         }
 

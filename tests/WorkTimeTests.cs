@@ -106,6 +106,10 @@ namespace TELLAVEL.CRM.WorkTimeCalculator.Tests
             Assert.Throws<InvalidPluginExecutionException>(() => this.Create(this.Target(this._calendarId.ToString(), null)));
             Assert.Throws<InvalidPluginExecutionException>(() => this.Create(this.Target(Guid.NewGuid().ToString(), Utc(16, 10))));
             Assert.Throws<ArgumentException>(() => this.Create(this.Target(Guid.Empty.ToString(), Utc(16, 10))));
+
+            Entity noWorkingDays = this.Target(this._service.AddCalendar(new TimeSpan(9, 0, 0), new TimeSpan(17, 0, 0)).ToString(), Utc(16, 10));
+            noWorkingDays["tellavel_hours"] = 1;
+            Assert.Throws<InvalidPluginExecutionException>(() => this.Create(noWorkingDays));
         }
     }
 }
