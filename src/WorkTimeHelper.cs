@@ -33,7 +33,7 @@ namespace TELLAVEL.CRM.WorkTimeCalculator
 
             while (totalSecondsLeft > 0)
             {
-                start = DoSomething(context, calendarId, start, ref totalSecondsLeft);
+                start = AddWorkTimeWithinWeek(context, calendarId, start, ref totalSecondsLeft);
             }
 
             endTime = start;
@@ -46,7 +46,7 @@ namespace TELLAVEL.CRM.WorkTimeCalculator
         }
 
 
-        private static DateTime DoSomething(TELLAVELPluginExecutionContext context, Guid calendarId, DateTime startTime, ref double secondsLeft)
+        private static DateTime AddWorkTimeWithinWeek(TELLAVELPluginExecutionContext context, Guid calendarId, DateTime startTime, ref double secondsLeft)
         {
 
 
