@@ -25,7 +25,6 @@ namespace TELLAVEL.CRM.WorkTimeCalculator
 
             Entity calendar = context.OrganizationService.Retrieve("calendar", calendarId, new ColumnSet(true));
             double totalSecondsLeft = (hours * 60 * 60) + (minutes * 60) + seconds;
-            DateTime endTime;
 
             DateTime start = startTime;
 
@@ -36,11 +35,7 @@ namespace TELLAVEL.CRM.WorkTimeCalculator
                 start = AddWorkTimeWithinWeek(context, calendarId, start, ref totalSecondsLeft);
             }
 
-            endTime = start;
-
-
-
-            return endTime;
+            return start;
 
 
         }
