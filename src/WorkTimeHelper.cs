@@ -9,8 +9,6 @@ namespace TELLAVEL.CRM.WorkTimeCalculator
 {
     internal class WorkTimeHelper
     {
-
-
         internal static DateTime CalculateWorkTime(TELLAVELPluginExecutionContext context, Guid calendarId, DateTime startTime, int hours, int minutes, int seconds)
         {
             if (context == null)
@@ -28,24 +26,16 @@ namespace TELLAVEL.CRM.WorkTimeCalculator
 
             DateTime start = startTime;
 
-
-
             while (totalSecondsLeft > 0)
             {
                 start = AddWorkTimeWithinWeek(context, calendarId, start, ref totalSecondsLeft);
             }
 
             return start;
-
-
         }
-
 
         private static DateTime AddWorkTimeWithinWeek(TELLAVELPluginExecutionContext context, Guid calendarId, DateTime startTime, ref double secondsLeft)
         {
-
-
-
             ExpandCalendarRequest req = new ExpandCalendarRequest
             {
                 CalendarId = calendarId,
@@ -84,9 +74,5 @@ namespace TELLAVEL.CRM.WorkTimeCalculator
             }
             return req.End;
         }
-
-
-
-
     }
 }

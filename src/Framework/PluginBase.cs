@@ -4,9 +4,6 @@ using System;
 using Microsoft.Crm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Query;
 
-
-
-
 namespace TELLAVEL.CRM.WorkTimeCalculator.Framework
 {
     /// <summary>
@@ -14,7 +11,6 @@ namespace TELLAVEL.CRM.WorkTimeCalculator.Framework
     /// </summary>
     public class PluginBase : IPlugin
     {
-     
         /// <summary>
         /// Execute the desired business logic after creating the service provider and execution context.
         /// </summary>
@@ -42,6 +38,4 @@ namespace TELLAVEL.CRM.WorkTimeCalculator.Framework
             // Empty plugin business logic since base class doesn't specify any behavior.
         }
     }
-
-    
 }
